@@ -721,4 +721,67 @@ namespace TalbeNo
         public List<LikedProgramRows> LikedProgramRows { get; set; }
         public DateTime TimeStamp { get; set; }
     }
+
+    /// <summary>
+    /// One feed post as the Social list shows it.
+    /// </summary>
+    public class SocialFeedPageList
+    {
+        public string StatusId { get; set; }
+        public string ProfileImageUrl { get; set; }
+        public string ScreenName { get; set; }
+        public string Username { get; set; }
+        public string CreatedAt { get; set; }
+        public string Text { get; set; }
+        public string Link { get; set; }
+        public string Source { get; set; }
+        public string MediaUrl { get; set; }
+        public bool MediaVisibility { get; set; }
+        public Thickness MediaMargin { get; set; }
+        public DateTime DateTime { get; set; }
+        public int SeparatorHeight { get; set; }
+    }
+
+    /// <summary>
+    /// One session row of a track, with its speaker's details copied in.
+    /// </summary>
+    public class ProgramRow
+    {
+        public int Id { get; set; }
+        public string Time { get; set; }
+        public string Title { get; set; }
+        public string Description { get; set; }
+        public string Name { get; set; }
+        public string Role { get; set; }
+        public string Bio { get; set; }
+        public string Photo { get; set; }
+        public string LinkedIn { get; set; }
+        public string Twitter { get; set; }
+        public string NameAndRole { get; set; }
+        public string TimeAndPlace { get; set; }
+        public string LikedOrNot { get; set; }
+        public string RowId { get; set; }
+        public Color BackgroundColor { get; set; }
+        public bool ThumbIsVisible { get; set; }
+    }
+
+    public class SpeakersPageList
+    {
+        public string Name { get; set; }
+        public string Role { get; set; }
+        public string Photo { get; set; }
+        public string Bio { get; set; }
+        public string Topic { get; set; }
+        public string Description { get; set; }
+        public string TimeAndPlace { get; set; }
+        public int SeparatorHeight { get; set; }
+    }
+
+    /// <summary>
+    /// A partner as the Partners list shows it.
+    /// </summary>
+    public class PartnersPageList : Partner
+    {
+        public int SeparatorHeight { get; set; }
+    }
 }

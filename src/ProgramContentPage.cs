@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using ImageCircle.Forms.Plugin.Abstractions;
 
 using FFImageLoading.Forms;
-using FFImageLoading.Forms.Droid;
 using FFImageLoading.Transformations;
 using FFImageLoading.Work;
 

@@ -286,6 +286,13 @@ namespace TalbeNo
                             LikedProgramRows = os.LikedProgramRows,
                             TimeStamp = os.TimeStamp
                         };
+                        // Liked rows are rebuilt as a new list so later changes do not alter the
+                        // deserialized object's list.
+                        Variables._LikedProgramRows = new List<LikedProgramRows>();
+                        foreach (var _LikedProgramRows in os.LikedProgramRows)
+                        {
+                            Variables._LikedProgramRows.Add(_LikedProgramRows);
+                        }
                         // Age of the cache in days from its saved timestamp; a cache saved 1.5
                         // days ago is shown, one saved 2 days ago or more is ignored and the feed
                         // is downloaded again.
@@ -294,13 +301,6 @@ namespace TalbeNo
                         {
                             Variables._SelroNexObject = os.SelroNexObject;
                             Helper.TransformToObservableCollections();
-                        }
-                        // Liked rows are rebuilt as a new list so later changes do not alter the
-                        // deserialized object's list.
-                        Variables._LikedProgramRows = new List<LikedProgramRows>();
-                        foreach (var _LikedProgramRows in os.LikedProgramRows)
-                        {
-                            Variables._LikedProgramRows.Add(_LikedProgramRows);
                         }
                     }
                     catch (Exception) { }
