@@ -58,37 +58,37 @@ namespace PhoneStandIn
 		{
 			var words = command.Split(new[] { ' ' }, 2);
 			var arg = words.Length > 1 ? words[1] : string.Empty;
+			Action action = null;
 			try
 			{
 				switch (words[0])
 				{
 					case "tab":
 						var tabs = (TabbedPage)_app.MainPage;
-						tabs.CurrentPage = tabs.Children.First(page => page.Title == arg);
+						var tab = tabs.Children.First(page => page.Title == arg);
+						action = () => tabs.CurrentPage = tab;
 						break;
 					case "tap":
-						_targets[int.Parse(arg)]();
+						action = _targets[int.Parse(arg)];
 						break;
 					case "tool":
-						((IMenuItemController)_shown.SelectMany(page => page.ToolbarItems).First(item => item.Text == arg)).Activate();
+						action = ((IMenuItemController)_shown.SelectMany(page => page.ToolbarItems).First(item => item.Text == arg)).Activate;
 						break;
 					case "back":
 						var navigation = _shown.OfType<NavigationPage>().Last();
 						if (navigation.StackDepth > 1)
-							navigation.PopAsync();
+							action = () => navigation.PopAsync();
 						else if (_app.MainPage.Navigation.ModalStack.Count > 0)
-							_app.MainPage.Navigation.PopModalAsync();
+							action = () => _app.MainPage.Navigation.PopModalAsync();
 						break;
 					case "pull":
 						// As the platform's pull to refresh: only where the list allows it.
-						var list = _lists.FirstOrDefault(l => ((IListViewController)l).RefreshAllowed);
-						if (list == null)
-							Console.WriteLine("pull: this screen has no list to refresh");
-						else
+						var list = _lists.First(l => l.IsPullToRefreshEnabled && ((IListViewController)l).RefreshAllowed);
+						action = () =>
 						{
 							list.IsRefreshing = true;
 							((IListViewController)list).SendRefreshing();
-						}
+						};
 						break;
 					case "show":
 						break;
@@ -101,6 +101,9 @@ namespace PhoneStandIn
 			{
 				Console.WriteLine("not on this screen: " + command);
 			}
+			// Input reaches the app on its UI thread, as a platform delivers it.
+			if (action != null)
+				_ui.Post(_ => action(), null);
 			return Settle();
 		}
 
@@ -110,9 +113,9 @@ namespace PhoneStandIn
 		/// </summary>
 		string Settle()
 		{
+			_ui.RunPending(TimeSpan.FromSeconds(10));
 			for (int i = 0; i < 10 && ShowPages(); i++)
 				_ui.RunPending(TimeSpan.FromSeconds(10));
-			_ui.RunPending(TimeSpan.FromSeconds(10));
 			return Screen();
 		}
 
