@@ -144,9 +144,9 @@ namespace PhoneStandIn
 			_targets.Clear();
 			_lists.Clear();
 			var lines = new List<string>();
-			if (_app.MainPage.Navigation.ModalStack.Count == 0)
-				lines.Add("tabs: " + string.Join(" | ", ((TabbedPage)_app.MainPage).Children.Select(tab =>
-					tab == ((TabbedPage)_app.MainPage).CurrentPage ? "*" + tab.Title : tab.Title)));
+			var tabs = (TabbedPage)_app.MainPage;
+			if (tabs.Navigation.ModalStack.Count == 0)
+				lines.Add("tabs: " + string.Join(" | ", tabs.Children.Select(tab => tab == tabs.CurrentPage ? "*" + tab.Title : tab.Title)));
 			var current = _shown.Last();
 			lines.Add("title: " + current.Title);
 			lines.Add("toolbar: " + string.Join(" | ", _shown.SelectMany(page => page.ToolbarItems).Select(item => item.Text)));
