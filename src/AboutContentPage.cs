@@ -30,16 +30,15 @@ namespace TalbeNo
 		#region Constructors
 
 		/// <summary>
-		/// Each new instance adds the shared spinner and placeholder to the shared wrapper again.
+		/// The spinner and placeholder are added to the shared wrapper once, in the static
+		/// constructor.
 		/// </summary>
 		public AboutContentPage()
 		{
-			_ActivityIndicatorPlaceholder.Children.Add(_ActivityIndicator);
 			ToolbarItems.Add(new ToolbarItem { Text = "Contact Us", Icon = "message.png", Order = ToolbarItemOrder.Primary, Command = new Command(() => {
 				Device.OpenUri(new System.Uri("mailto:contact@company.example"));
 			})});
 
-			_PageWrapper.Children.Add(_ActivityIndicatorPlaceholder, 0, 0);
 			Content = _PageWrapper;
 		}
 
@@ -269,6 +268,9 @@ namespace TalbeNo
 				Orientation = ScrollOrientation.Vertical,
 				Content = _PageFrame,
 			};
+
+			_ActivityIndicatorPlaceholder.Children.Add(_ActivityIndicator);
+			_PageWrapper.Children.Add(_ActivityIndicatorPlaceholder, 0, 0);
 		}
 	}
 }

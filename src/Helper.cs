@@ -142,7 +142,7 @@ namespace TalbeNo
                         LinkedIn = GetSpeakerLinkedIn(item.SpeakerId),
                         Twitter = GetSpeakerTwitter(item.SpeakerId),
                         NameAndRole = GetSpeakerNameAndRole(item.SpeakerId),
-                        TimeAndPlace = GetSpeakerTimeAndPlace(item.SpeakerId),
+                        TimeAndPlace = DateTime.Parse(item.StartsAt).ToString("dddd, MMMM d / HH:mm") + " / DEVOPS TRACK",
                         BackgroundColor = GetCircleBackgrounColor(item.ColorId),
                         LikedOrNot = CheckIfLikedOrNot(item.Id),
                         RowId = item.Id.ToString(),
@@ -165,7 +165,7 @@ namespace TalbeNo
                         LinkedIn = GetSpeakerLinkedIn(item.SpeakerId),
                         Twitter = GetSpeakerTwitter(item.SpeakerId),
                         NameAndRole = GetSpeakerNameAndRole(item.SpeakerId),
-                        TimeAndPlace = GetSpeakerTimeAndPlace(item.SpeakerId),
+                        TimeAndPlace = DateTime.Parse(item.StartsAt).ToString("dddd, MMMM d / HH:mm") + " / DATA TRACK",
                         BackgroundColor = GetCircleBackgrounColor(item.ColorId),
                         LikedOrNot = CheckIfLikedOrNot(item.Id),
                         RowId = item.Id.ToString(),
@@ -188,7 +188,7 @@ namespace TalbeNo
                         LinkedIn = GetSpeakerLinkedIn(item.SpeakerId),
                         Twitter = GetSpeakerTwitter(item.SpeakerId),
                         NameAndRole = GetSpeakerNameAndRole(item.SpeakerId),
-                        TimeAndPlace = GetSpeakerTimeAndPlace(item.SpeakerId),
+                        TimeAndPlace = DateTime.Parse(item.StartsAt).ToString("dddd, MMMM d / HH:mm") + " / ARCHITECTURES TRACK",
                         BackgroundColor = GetCircleBackgrounColor(item.ColorId),
                         LikedOrNot = CheckIfLikedOrNot(item.Id),
                         RowId = item.Id.ToString(),
@@ -499,19 +499,19 @@ namespace TalbeNo
         /// </summary>
         public static string GetSpeakerTopic(int speakerId)
         {
-            foreach (var item in Variables._SelroNexObject.Program.DevOps)
+            foreach (var item in Variables._SelroNexObject.Program?.DevOps ?? new List<Programum>())
             {
                 if (item.SpeakerId == speakerId)
                     return item.Topic;
             }
 
-            foreach (var item in Variables._SelroNexObject.Program.Data)
+            foreach (var item in Variables._SelroNexObject.Program?.Data ?? new List<Programum>())
             {
                 if (item.SpeakerId == speakerId)
                     return item.Topic;
             }
 
-            foreach (var item in Variables._SelroNexObject.Program.Architectures)
+            foreach (var item in Variables._SelroNexObject.Program?.Architectures ?? new List<Programum>())
             {
                 if (item.SpeakerId == speakerId)
                     return item.Topic;
@@ -522,19 +522,19 @@ namespace TalbeNo
 
         public static string GetSpeakerDescription(int speakerId)
         {
-            foreach (var item in Variables._SelroNexObject.Program.DevOps)
+            foreach (var item in Variables._SelroNexObject.Program?.DevOps ?? new List<Programum>())
             {
                 if (item.SpeakerId == speakerId)
                     return item.Description;
             }
 
-            foreach (var item in Variables._SelroNexObject.Program.Data)
+            foreach (var item in Variables._SelroNexObject.Program?.Data ?? new List<Programum>())
             {
                 if (item.SpeakerId == speakerId)
                     return item.Description;
             }
 
-            foreach (var item in Variables._SelroNexObject.Program.Architectures)
+            foreach (var item in Variables._SelroNexObject.Program?.Architectures ?? new List<Programum>())
             {
                 if (item.SpeakerId == speakerId)
                     return item.Description;
@@ -545,7 +545,7 @@ namespace TalbeNo
 
         public static string GetSpeakerTimeAndPlace(int? speakerId)
         {
-            foreach (var item in Variables._SelroNexObject.Program.DevOps)
+            foreach (var item in Variables._SelroNexObject.Program?.DevOps ?? new List<Programum>())
             {
                 if (item.SpeakerId == speakerId)
                 {
@@ -557,7 +557,7 @@ namespace TalbeNo
                 }
             }
 
-            foreach (var item in Variables._SelroNexObject.Program.Data)
+            foreach (var item in Variables._SelroNexObject.Program?.Data ?? new List<Programum>())
             {
                 if (item.SpeakerId == speakerId)
                 {
@@ -567,7 +567,7 @@ namespace TalbeNo
                 }
             }
 
-            foreach (var item in Variables._SelroNexObject.Program.Architectures)
+            foreach (var item in Variables._SelroNexObject.Program?.Architectures ?? new List<Programum>())
             {
                 if (item.SpeakerId == speakerId)
                 {

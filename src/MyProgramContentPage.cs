@@ -14,11 +14,11 @@ namespace TalbeNo
         Label _TextMessage;
 
         /// <summary>
-        /// Template and list are static and built once in the static constructor, so every instance
-        /// of this page shares the same ListView.
+        /// The template is static and built once in the static constructor; each instance of this
+        /// page builds its own ListView from it.
         /// </summary>
         static DataTemplate _ItemTemplate;
-		static ListView _ListView;
+		ListView _ListView;
 		private bool _isClicked = false;
 
 		public MyProgramContentPage()
@@ -73,6 +73,20 @@ namespace TalbeNo
 							})
 			});
 
+			// RecycleElement reuses cells, so row views must be driven only by bindings, never by
+			// per-item setup in the template.
+			_ListView = new ListView(ListViewCachingStrategy.RecycleElement)
+			{
+				HorizontalOptions = LayoutOptions.FillAndExpand,
+				VerticalOptions = LayoutOptions.FillAndExpand,
+				BackgroundColor = Color.White,
+				HasUnevenRows = true,
+				SeparatorVisibility = SeparatorVisibility.None,
+				SeparatorColor = Color.Transparent,
+				ItemTemplate = _ItemTemplate,
+				ItemsSource = Variables._LikedProgramRows
+			};
+
 			// The list and the message label share cell 0,0; the label overlays the list when
 			// visible.
 			_PageWrapper.Children.Add(_ListView, 0, 0);
@@ -94,8 +108,8 @@ namespace TalbeNo
 		}
 
 		/// <summary>
-		/// Runs before the first instance constructor, so the ListView already exists when the
-		/// constructor adds it to the grid.
+		/// Runs before the first instance constructor, so the template already exists when the
+		/// constructor builds the ListView.
 		/// </summary>
 		static MyProgramContentPage()
 		{
@@ -259,20 +273,6 @@ namespace TalbeNo
 					View = _ViewWrapper
 				};
 			});
-
-			// RecycleElement reuses cells, so row views must be driven only by bindings, never by
-			// per-item setup in the template.
-			_ListView = new ListView(ListViewCachingStrategy.RecycleElement)
-			{
-				HorizontalOptions = LayoutOptions.FillAndExpand,
-				VerticalOptions = LayoutOptions.FillAndExpand,
-				BackgroundColor = Color.White,
-				HasUnevenRows = true,
-				SeparatorVisibility = SeparatorVisibility.None,
-				SeparatorColor = Color.Transparent,
-				ItemTemplate = _ItemTemplate,
-				ItemsSource = Variables._LikedProgramRows
-			};
 
 		}
 		protected override void OnAppearing()

@@ -8,10 +8,9 @@ namespace TalbeNo
 	public class PartnersContentPage : ContentPage
     {
 		/// <summary>
-		/// Static, so every instance of this page shares the same wrapper, placeholder and spinner;
-		/// each constructor adds children to them again.
+		/// Each instance of this page has its own wrapper, placeholder and spinner.
 		/// </summary>
-		public static Grid _PageWrapper = new Grid
+		public Grid _PageWrapper = new Grid
 		{
 			HorizontalOptions = LayoutOptions.FillAndExpand,
 			VerticalOptions = LayoutOptions.FillAndExpand,
@@ -21,7 +20,7 @@ namespace TalbeNo
 			ColumnSpacing = 0
 		};
 
-		public static StackLayout _ActivityIndicatorPlaceholder = new StackLayout
+		public StackLayout _ActivityIndicatorPlaceholder = new StackLayout
 		{
 			HorizontalOptions = LayoutOptions.Center,
 			VerticalOptions = LayoutOptions.Center,
@@ -33,7 +32,7 @@ namespace TalbeNo
 			IsVisible = true
 		};
 
-		public static ActivityIndicator _ActivityIndicator = new ActivityIndicator
+		public ActivityIndicator _ActivityIndicator = new ActivityIndicator
 		{
 			IsEnabled = true,
 			IsRunning = true,
@@ -168,13 +167,11 @@ namespace TalbeNo
 				BackgroundColor = Color.White,
 				HasUnevenRows = true,
 				SeparatorVisibility = SeparatorVisibility.None,
-				IsPullToRefreshEnabled = false,
+				IsPullToRefreshEnabled = true,
 				ItemTemplate = _ItemTemplate,
 				ItemsSource = Variables._PartnersPageList
 			};
 
-			// A view can have only one parent, so building a second page instance re-parents these
-			// shared views.
 			_ActivityIndicatorPlaceholder.Children.Add(_ActivityIndicator);
 			_PageWrapper.Children.Add(_ListView, 0, 0);
 
@@ -359,9 +356,9 @@ namespace TalbeNo
 		}
 
 		/// <summary>
-		/// Bound as the list's RefreshCommand, but pull-to-refresh is disabled, so it runs only
-		/// when something sets the list refreshing. Being async void, an exception thrown before
-		/// the try block (such as from the request) is not caught here.
+		/// Bound as the list's RefreshCommand, so it runs when the list is pulled down to refresh.
+		/// Being async void, an exception thrown before the try block (such as from the request)
+		/// is not caught here.
 		/// </summary>
 		private async void DownloadData()
 		{
@@ -374,6 +371,7 @@ namespace TalbeNo
 			// Aborted, Error or TimedOut mean no usable response, so they get the connection
 			// message; other failures get the generic one.
 			if (response.StatusCode != System.Net.HttpStatusCode.OK) {
+				_ListView.EndRefresh();
 				if (response.ResponseStatus == ResponseStatus.Aborted || response.ResponseStatus == ResponseStatus.Error || response.ResponseStatus == ResponseStatus.TimedOut) {
 					await DisplayAlert("SelroNex", "Not connected to the Internet. Please check your connection and try again.", "OK");
 				} else {
@@ -383,11 +381,11 @@ namespace TalbeNo
 			}
 
 			try {
-				Variables._SelroNexObject = new SelroNexObject();
+				var selroNexObject = JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
 				// The deserialized object replaces the shared one even if saving or transforming
 				// fails later; a response body of "null" leaves it null, which OnAppearing then
 				// reads through.
-				Variables._SelroNexObject = JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
+				Variables._SelroNexObject = selroNexObject;
 
 				// The offline snapshot stores the new event data together with the current liked
 				// rows, so a later offline start restores both.
@@ -401,11 +399,11 @@ namespace TalbeNo
 				// persisted.
 				Helper.TransformToObservableCollections();
 
-				// EndRefresh and hiding the spinner happen only on success; on an error or a
-				// non-200 response the list stays in its refreshing state.
+				// Hiding the spinner happens only on success.
 				_ListView.EndRefresh();
 				_ActivityIndicatorPlaceholder.IsVisible = false;
 			} catch (Exception ex) {
+				_ListView.EndRefresh();
 				var error = ex;
 				await DisplayAlert("SelroNex", error.Message, "OK");
 			}

@@ -558,6 +558,7 @@ namespace TalbeNo
             // left as they were.
             if (response.StatusCode != System.Net.HttpStatusCode.OK)
             {
+				_ListView.EndRefresh();
 				// Timeouts, aborts and transport errors are reported as no connection. Every other
 				// failure gets the generic message.
 				if(response.ResponseStatus == ResponseStatus.TimedOut || response.ResponseStatus == ResponseStatus.Aborted || response.ResponseStatus == ResponseStatus.Error)
@@ -574,9 +575,9 @@ namespace TalbeNo
 				try
 				{
 					//SET THE MAIN RESPONSE OBJECT
-					Variables._SelroNexObject = new SelroNexObject();
+					var selroNexObject = JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
                     // The previous feed is replaced outright by the deserialised response.
-                    Variables._SelroNexObject = JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
+                    Variables._SelroNexObject = selroNexObject;
 
 					//SAVE DATA
 					OfflineObject obj = new OfflineObject();
@@ -601,6 +602,7 @@ namespace TalbeNo
 				}
 				catch (Exception ex)
 				{
+					_ListView.EndRefresh();
 					// Only the exception message reaches the user.
 					string exceptionDetails = ex.Message;
 					await DisplayAlert("SelroNex", exceptionDetails, "OK");
@@ -709,7 +711,7 @@ namespace TalbeNo
 				BackgroundColor = Color.White,
 				HasUnevenRows = true,
 				SeparatorVisibility = SeparatorVisibility.None,
-				IsPullToRefreshEnabled = false,
+				IsPullToRefreshEnabled = true,
 				IsGroupingEnabled = true,
 				ItemTemplate = _ItemTemplate,
 				GroupHeaderTemplate = _HeaderTemplate,

@@ -343,10 +343,10 @@ namespace TalbeNo
             } else {
                 try
                 {
-                    // Replaced straight away by the deserialized value; if deserialization throws,
-                    // an empty object is left in its place.
-                    Variables._SelroNexObject = new SelroNexObject();
-                    Variables._SelroNexObject = JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
+                    // Replaced by the deserialized value; if deserialization throws, the previous
+                    // data stays in its place.
+                    var selroNexObject = JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
+                    Variables._SelroNexObject = selroNexObject;
 
                     //Save serializeable offline object
                     OfflineObject os = new OfflineObject();

@@ -70,7 +70,7 @@ namespace TalbeNo
                 BackgroundColor = Color.White,
                 HasUnevenRows = true,
                 SeparatorVisibility = SeparatorVisibility.None,
-                IsPullToRefreshEnabled = false,
+                IsPullToRefreshEnabled = true,
                 ItemsSource = Variables._SpeakersPageList,
                 ItemTemplate = _ItemTemplate
 
@@ -87,8 +87,7 @@ namespace TalbeNo
                 _ListView.SelectedItem = null;
             };
 
-            // Pull-to-refresh is disabled on this list. DownloadData calls EndRefresh so a refresh
-            // started through this command is closed on success.
+            // Pulling to refresh runs DownloadData, which calls EndRefresh on every path.
             _ListView.RefreshCommand = new Command(DownloadData);
             _ListView.ItemTapped += async (sender, e) =>
             {
@@ -375,6 +374,7 @@ namespace TalbeNo
             // Any status other than 200 stops here. No local data is replaced or saved.
             if (response.StatusCode != System.Net.HttpStatusCode.OK)
             {
+                _ListView.EndRefresh();
                 // Error, TimedOut and Aborted mean the request did not complete, so these are
                 // reported as a connectivity problem. Any other outcome, such as a server reply
                 // with a non-OK status, gets the generic message.
@@ -392,10 +392,9 @@ namespace TalbeNo
 
             try
             {
-                // If deserialization throws, the global object has already been replaced by this
-                // empty instance, not by the previous feed.
-                Variables._SelroNexObject = new SelroNexObject();
-                Variables._SelroNexObject = Newtonsoft.Json.JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
+                // If deserialization throws, the global object still holds the previous feed.
+                var selroNexObject = Newtonsoft.Json.JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
+                Variables._SelroNexObject = selroNexObject;
 
                 var offlineObject = new OfflineObject();
                 // The timestamp is local time, not UTC.
@@ -422,7 +421,8 @@ namespace TalbeNo
             catch (Exception ex)
             {
                 // Exceptions from parsing, saving or rebuilding are shown with their raw message.
-                // EndRefresh is not called on this path, and the spinner stays visible.
+                // The spinner stays visible.
+                _ListView.EndRefresh();
                 await DisplayAlert("SelroNex", ex.Message, "OK");
 
             }

@@ -16,7 +16,7 @@ namespace TalbeNo
 		/// Width keeps the 1248:885 ratio against the usable height; e.g. a usable height of 885
 		/// gives a width of 1248.
 		/// </summary>
-		public static CachedImage _VenueImage = new CachedImage
+		public CachedImage _VenueImage = new CachedImage
 		{
 			WidthRequest = (double)(((App.ScreenHeight - App.TopBarHeight) * 1248 / 885)),
 			HeightRequest = (double)(((App.ScreenHeight - App.TopBarHeight))),
@@ -36,14 +36,13 @@ namespace TalbeNo
 		/// Horizontal scrolling only, since the image height is set to fit the screen below the top
 		/// bar.
 		/// </summary>
-		public static ScrollView _ScrollView = new ScrollView()
+		public ScrollView _ScrollView = new ScrollView()
 		{
 			HorizontalOptions = LayoutOptions.FillAndExpand,
 			VerticalOptions = LayoutOptions.FillAndExpand,
 			Orientation = ScrollOrientation.Horizontal,
 			Padding = new Thickness(0, 0, 0, 0),
-			Margin = new Thickness(0, 0, 0, 0),
-			Content = _VenueImage
+			Margin = new Thickness(0, 0, 0, 0)
 		};
 
 		public VenueContentPage()
@@ -69,6 +68,7 @@ namespace TalbeNo
 			});
 
 
+			_ScrollView.Content = _VenueImage;
 			this.Content = _ScrollView;
 		}
 
@@ -76,7 +76,7 @@ namespace TalbeNo
 		{
 			base.OnAppearing();
 
-			// Recomputed on each appearance because the static image was sized once at type load,
+			// Recomputed on each appearance because the image was sized when the page was built,
 			// before later screen size changes.
 			_VenueImage.WidthRequest = (double)(((App.ScreenHeight - App.TopBarHeight) * 1248 / 885));
 			_VenueImage.HeightRequest = (double)(((App.ScreenHeight - App.TopBarHeight)));

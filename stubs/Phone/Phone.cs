@@ -202,6 +202,9 @@ namespace PhoneStandIn
 					break;
 				case ListView list:
 					_lists.Add(list);
+					// As the platform's refresh spinner over a list.
+					if (list.IsRefreshing)
+						parts.Add("refreshing");
 					Rows(list, parts);
 					break;
 				default:

@@ -92,6 +92,14 @@ namespace TalbeNo.Tests
 			Assert.Contains("title: Speaker Details\ntoolbar: Share\nhttps://images.events.example/speakers/ana.jpg\nAna Horvat\nPlatform Engineer\nAna builds delivery pipelines.\n" +
 				"Pipelines that deploy themselves\nMonday, March 15 / 09:00 / DEVOPS TRACK\nHow a team went from weekly releases to forty a day.", details);
 			Assert.Contains("share: Share: Can't wait for ", app.Do("tool Share"));
+
+			program = app.Do("back");
+			Assert.Contains("Observability on a budget\nMonday, March 15 / 10:30 / DEVOPS TRACK", app.Do("tap " + AppSession.Row(program, "Observability")));
+			app.Do("back");
+			File.WriteAllText(_api.DataFile, File.ReadAllText(_api.DataFile).Replace("The modular monolith", "Services, one at a time"));
+			var pulled = app.Do("pull");
+			Assert.Contains("Services, one at a time", pulled);
+			Assert.DoesNotContain("refreshing", pulled);
 		}
 
 		[Fact]
@@ -127,6 +135,14 @@ namespace TalbeNo.Tests
 			Assert.Contains("Ana builds delivery pipelines.\nPipelines that deploy themselves\nMonday, March 15 / 09:00 / DEVOPS TRACK\nHow a team went", details);
 			Assert.Contains("share: Share: Can't wait for Pipelines that deploy themselves at #SelroNexLT!", app.Do("tool Share"));
 			Assert.Contains("title: Speakers", app.Do("back"));
+
+			var payload = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(_api.DataFile));
+			payload["Program"] = null;
+			payload["Speakers"][2]["Name"] = "Lea Kovac";
+			File.WriteAllText(_api.DataFile, payload.ToString());
+			var pulled = app.Do("pull");
+			Assert.DoesNotContain("alert:", pulled);
+			Assert.Contains("| Lea Kovac | Software Architect", pulled);
 		}
 
 		[Fact]
@@ -139,6 +155,10 @@ namespace TalbeNo.Tests
 			var details = app.Do("tap " + AppSession.Row(partners, "Cloudworks"));
 			Assert.Contains("title: Partner Details\ntoolbar: Open\nhttps://images.events.example/partners/cloudworks.png\nCloudworks\nGold partner\nHosting for teams of every size.", details);
 			Assert.Contains("open: https://cloudworks.events.example/", app.Do("tool Open"));
+
+			app.Do("back");
+			File.WriteAllText(_api.DataFile, File.ReadAllText(_api.DataFile).Replace("Databridge", "Datalink"));
+			Assert.Contains("| Datalink | Silver partner", app.Do("pull"));
 		}
 
 		[Fact]

@@ -123,6 +123,20 @@ namespace TalbeNo.Tests
 			var pulled = app.Do("pull");
 			Assert.Matches(@"alert: SelroNex: Unexpected character .+ \[OK\]", pulled);
 			Assert.Contains("The program for SelroNex is out", pulled);
+
+			// Each list's own pull ends its refreshing on a failure too.
+			foreach (var tab in new[] { "Program", "Speakers", "Partners" })
+			{
+				app.Do("tab " + tab);
+				File.WriteAllText(_api.DataFile, "<html>maintenance</html>");
+				pulled = app.Do("pull");
+				Assert.Contains("alert: SelroNex: Unexpected character", pulled);
+				Assert.DoesNotContain("refreshing", pulled);
+				File.Delete(_api.DataFile);
+				pulled = app.Do("pull");
+				Assert.Contains("alert: SelroNex: Sorry we ran into a problem. [OK]", pulled);
+				Assert.DoesNotContain("refreshing", pulled);
+			}
 		}
 	}
 }
