@@ -142,7 +142,7 @@ namespace TalbeNo
                         LinkedIn = GetSpeakerLinkedIn(item.SpeakerId),
                         Twitter = GetSpeakerTwitter(item.SpeakerId),
                         NameAndRole = GetSpeakerNameAndRole(item.SpeakerId),
-                        TimeAndPlace = DateTime.Parse(item.StartsAt).ToString("dddd, MMMM d / HH:mm") + " / DEVOPS TRACK",
+                        TimeAndPlace = GetTimeAndPlace(item.StartsAt, "DEVOPS TRACK"),
                         BackgroundColor = GetCircleBackgrounColor(item.ColorId),
                         LikedOrNot = CheckIfLikedOrNot(item.Id),
                         RowId = item.Id.ToString(),
@@ -165,7 +165,7 @@ namespace TalbeNo
                         LinkedIn = GetSpeakerLinkedIn(item.SpeakerId),
                         Twitter = GetSpeakerTwitter(item.SpeakerId),
                         NameAndRole = GetSpeakerNameAndRole(item.SpeakerId),
-                        TimeAndPlace = DateTime.Parse(item.StartsAt).ToString("dddd, MMMM d / HH:mm") + " / DATA TRACK",
+                        TimeAndPlace = GetTimeAndPlace(item.StartsAt, "DATA TRACK"),
                         BackgroundColor = GetCircleBackgrounColor(item.ColorId),
                         LikedOrNot = CheckIfLikedOrNot(item.Id),
                         RowId = item.Id.ToString(),
@@ -188,7 +188,7 @@ namespace TalbeNo
                         LinkedIn = GetSpeakerLinkedIn(item.SpeakerId),
                         Twitter = GetSpeakerTwitter(item.SpeakerId),
                         NameAndRole = GetSpeakerNameAndRole(item.SpeakerId),
-                        TimeAndPlace = DateTime.Parse(item.StartsAt).ToString("dddd, MMMM d / HH:mm") + " / ARCHITECTURES TRACK",
+                        TimeAndPlace = GetTimeAndPlace(item.StartsAt, "ARCHITECTURES TRACK"),
                         BackgroundColor = GetCircleBackgrounColor(item.ColorId),
                         LikedOrNot = CheckIfLikedOrNot(item.Id),
                         RowId = item.Id.ToString(),
@@ -543,15 +543,22 @@ namespace TalbeNo
             return string.Empty;
         }
 
+        /// <summary>
+        /// Example: a session starting at 10:30 gives text like "Monday, November 5 / 10:30 /
+        /// DEVOPS TRACK", with day and month names in the current culture.
+        /// </summary>
+        public static string GetTimeAndPlace(string startsAt, string track)
+        {
+            return DateTime.Parse(startsAt).ToString("dddd, MMMM d / HH:mm") + " / " + track;
+        }
+
         public static string GetSpeakerTimeAndPlace(int? speakerId)
         {
             foreach (var item in Variables._SelroNexObject.Program?.DevOps ?? new List<Programum>())
             {
                 if (item.SpeakerId == speakerId)
                 {
-                    // Example: a session starting at 10:30 gives text like "Monday, November 5 /
-                    // 10:30 / DEVOPS TRACK", with day and month names in the current culture.
-                    var timeAndPlace = DateTime.Parse(item.StartsAt).ToString("dddd, MMMM d / HH:mm") + " / DEVOPS TRACK";
+                    var timeAndPlace = GetTimeAndPlace(item.StartsAt, "DEVOPS TRACK");
 
                     return timeAndPlace;
                 }
@@ -561,7 +568,7 @@ namespace TalbeNo
             {
                 if (item.SpeakerId == speakerId)
                 {
-                    var timeAndPlace = DateTime.Parse(item.StartsAt).ToString("dddd, MMMM d / HH:mm") + " / DATA TRACK";
+                    var timeAndPlace = GetTimeAndPlace(item.StartsAt, "DATA TRACK");
 
                     return timeAndPlace;
                 }
@@ -571,7 +578,7 @@ namespace TalbeNo
             {
                 if (item.SpeakerId == speakerId)
                 {
-                    var timeAndPlace = DateTime.Parse(item.StartsAt).ToString("dddd, MMMM d / HH:mm") + " / ARCHITECTURES TRACK";
+                    var timeAndPlace = GetTimeAndPlace(item.StartsAt, "ARCHITECTURES TRACK");
 
                     return timeAndPlace;
                 }
