@@ -421,7 +421,7 @@ namespace TalbeNo
             catch (Exception ex)
             {
                 // Exceptions from parsing, saving or rebuilding are shown with their raw message.
-                // The spinner stays visible.
+                // The refresh ends; the spinner stays visible.
                 _ListView.EndRefresh();
                 await DisplayAlert("SelroNex", ex.Message, "OK");
 
