@@ -53,7 +53,7 @@ namespace TalbeNo
 			ToolbarItems.Add(new ToolbarItem
 			{
 				Text = "Close",
-				Icon = (FileImageSource)"delete.png",
+				Icon = "delete.png",
 				Order = ToolbarItemOrder.Primary,
 				Command = new Xamarin.Forms.Command(async () =>
 							{

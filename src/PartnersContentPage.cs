@@ -38,7 +38,7 @@ namespace TalbeNo
 			IsRunning = true,
 			IsVisible = true,
 			Color = Color.FromHex("#737373"),
-			HeightRequest = Device.OnPlatform(44, 24, default(int)),
+			HeightRequest = Device.OnPlatform(44, 24, 0),
 			Margin = Device.OnPlatform(new Thickness(0, 0, 0, 0), new Thickness(0, 10, 0, 10), new Thickness(0, 0, 0, 0))
 		};
 

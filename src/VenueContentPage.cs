@@ -18,8 +18,8 @@ namespace TalbeNo
 		/// </summary>
 		public CachedImage _VenueImage = new CachedImage
 		{
-			WidthRequest = (double)(((App.ScreenHeight - App.TopBarHeight) * 1248 / 885)),
-			HeightRequest = (double)(((App.ScreenHeight - App.TopBarHeight))),
+			WidthRequest = (App.ScreenHeight - App.TopBarHeight) * 1248 / 885,
+			HeightRequest = App.ScreenHeight - App.TopBarHeight,
 			Aspect = Aspect.AspectFit,
 			CacheDuration = TimeSpan.FromDays(3),
 			CacheType = CacheType.Disk,
@@ -51,7 +51,7 @@ namespace TalbeNo
 			ToolbarItems.Add(new ToolbarItem
 			{
 				Text = "Close",
-				Icon = (FileImageSource)"delete.png",
+				Icon = "delete.png",
 				Order = ToolbarItemOrder.Primary,
 				Command = new Xamarin.Forms.Command(async () =>
 							{
@@ -78,8 +78,8 @@ namespace TalbeNo
 
 			// Recomputed on each appearance because the image was sized when the page was built,
 			// before later screen size changes.
-			_VenueImage.WidthRequest = (double)(((App.ScreenHeight - App.TopBarHeight) * 1248 / 885));
-			_VenueImage.HeightRequest = (double)(((App.ScreenHeight - App.TopBarHeight)));
+			_VenueImage.WidthRequest = (App.ScreenHeight - App.TopBarHeight) * 1248 / 885;
+			_VenueImage.HeightRequest = App.ScreenHeight - App.TopBarHeight;
 
 			// Not awaited; starts scrolled right by half the screen width, animated.
 			_ScrollView.ScrollToAsync(App.ScreenWidth / 2, 0, true);
