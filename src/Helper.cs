@@ -557,31 +557,19 @@ namespace TalbeNo
             foreach (var item in Variables._SelroNexObject.Program?.DevOps ?? new List<Programum>())
             {
                 if (item.SpeakerId == speakerId)
-                {
-                    var timeAndPlace = GetTimeAndPlace(item.StartsAt, "DEVOPS TRACK");
-
-                    return timeAndPlace;
-                }
+                    return GetTimeAndPlace(item.StartsAt, "DEVOPS TRACK");
             }
 
             foreach (var item in Variables._SelroNexObject.Program?.Data ?? new List<Programum>())
             {
                 if (item.SpeakerId == speakerId)
-                {
-                    var timeAndPlace = GetTimeAndPlace(item.StartsAt, "DATA TRACK");
-
-                    return timeAndPlace;
-                }
+                    return GetTimeAndPlace(item.StartsAt, "DATA TRACK");
             }
 
             foreach (var item in Variables._SelroNexObject.Program?.Architectures ?? new List<Programum>())
             {
                 if (item.SpeakerId == speakerId)
-                {
-                    var timeAndPlace = GetTimeAndPlace(item.StartsAt, "ARCHITECTURES TRACK");
-
-                    return timeAndPlace;
-                }
+                    return GetTimeAndPlace(item.StartsAt, "ARCHITECTURES TRACK");
             }
 
             return string.Empty;

@@ -148,11 +148,10 @@ namespace TalbeNo
 			separator.SetBinding(VisualElement.HeightRequestProperty, "SeparatorHeight");
 			cellLayout.Children.Add(separator);
 
-			var viewCell = new ViewCell
+			return new ViewCell
 			{
 				View = cellLayout
 			};
-			return viewCell;
 		});
 
 		private ListView _ListView;
@@ -381,11 +380,10 @@ namespace TalbeNo
 			}
 
 			try {
-				var selroNexObject = JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
 				// The deserialized object replaces the shared one even if saving or transforming
 				// fails later; a response body of "null" leaves it null, which OnAppearing then
 				// reads through.
-				Variables._SelroNexObject = selroNexObject;
+				Variables._SelroNexObject = JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
 
 				// The offline snapshot stores the new event data together with the current liked
 				// rows, so a later offline start restores both.
@@ -404,8 +402,7 @@ namespace TalbeNo
 				_ActivityIndicatorPlaceholder.IsVisible = false;
 			} catch (Exception ex) {
 				_ListView.EndRefresh();
-				var error = ex;
-				await DisplayAlert("SelroNex", error.Message, "OK");
+				await DisplayAlert("SelroNex", ex.Message, "OK");
 			}
 		}
 	}

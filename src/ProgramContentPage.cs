@@ -312,7 +312,7 @@ namespace TalbeNo
 					{
 						BarBackgroundColor = Color.FromHex("#642d90"),
 						BarTextColor = Color.White
-					}); ;
+					});
 					_isClicked = false;
 				})
 			});
@@ -575,9 +575,8 @@ namespace TalbeNo
 				try
 				{
 					//SET THE MAIN RESPONSE OBJECT
-					var selroNexObject = JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
                     // The previous feed is replaced outright by the deserialised response.
-                    Variables._SelroNexObject = selroNexObject;
+                    Variables._SelroNexObject = JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
 
 					//SAVE DATA
 					OfflineObject obj = new OfflineObject();
@@ -604,8 +603,7 @@ namespace TalbeNo
 				{
 					_ListView.EndRefresh();
 					// Only the exception message reaches the user.
-					string exceptionDetails = ex.Message;
-					await DisplayAlert("SelroNex", exceptionDetails, "OK");
+					await DisplayAlert("SelroNex", ex.Message, "OK");
 				}
 			}
 		}

@@ -345,8 +345,7 @@ namespace TalbeNo
                 {
                     // Replaced by the deserialized value; if deserialization throws, the previous
                     // data stays in its place.
-                    var selroNexObject = JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
-                    Variables._SelroNexObject = selroNexObject;
+                    Variables._SelroNexObject = JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
 
                     //Save serializeable offline object
                     OfflineObject os = new OfflineObject();

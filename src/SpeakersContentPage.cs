@@ -393,8 +393,7 @@ namespace TalbeNo
             try
             {
                 // If deserialization throws, the global object still holds the previous feed.
-                var selroNexObject = Newtonsoft.Json.JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
-                Variables._SelroNexObject = selroNexObject;
+                Variables._SelroNexObject = Newtonsoft.Json.JsonConvert.DeserializeObject<SelroNexObject>(response.Content);
 
                 var offlineObject = new OfflineObject();
                 // The timestamp is local time, not UTC.
@@ -549,11 +548,10 @@ namespace TalbeNo
             separator.SetBinding(BoxView.HeightRequestProperty, "SeparatorHeight");
             stack.Children.Add(separator);
 
-            ViewCell viewCell = new ViewCell()
+            return new ViewCell()
             {
                 View = stack
             };
-            return viewCell;
         });      
 
     }
