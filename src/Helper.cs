@@ -632,7 +632,7 @@ namespace TalbeNo
             double delta = Math.Abs(ts.TotalSeconds);
             // Seconds, Minutes, Hours and Days are the signed components, so a future date can
             // produce negative numbers in the text.
-            if (delta < 60) { return ts.Seconds == 1 ? "one second ago" : ts.Seconds + " seconds ago"; }
+            if (delta < MINUTE) { return ts.Seconds == 1 ? "one second ago" : ts.Seconds + " seconds ago"; }
             if (delta < (2 * MINUTE)) return "a minute ago";
             if (delta < (45 * MINUTE)) { return ts.Minutes + " minutes ago"; }
             if (delta < (90 * MINUTE)) return "an hour ago";
