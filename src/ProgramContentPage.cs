@@ -19,7 +19,7 @@ using Newtonsoft.Json;
 namespace TalbeNo
 {
 	/// <summary>
-	/// Programme page: a grouped list of sessions by day, with a busy indicator shown until the
+	/// Programme page: a grouped list of sessions by track, with a busy indicator shown until the
 	/// feed is loaded. Tapping a row builds and pushes a detail page, and the toolbar opens My
 	/// Program modally.
 	/// </summary>
@@ -119,7 +119,7 @@ namespace TalbeNo
 					Content = _MainStack
 				};
 
-				//SPEAKER REPHOTO BACKGROUND
+				//SPEAKER PHOTO BACKGROUND
 				var _SpeakerPhotoBckg = new StackLayout
 				{
 					HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -333,8 +333,8 @@ namespace TalbeNo
 
 		static DataTemplate _ItemTemplate = new DataTemplate(() =>
 		{
-			//MAIN GRID
-			var _MainGrid = new StackLayout
+			//MAIN STACK
+			var _MainStack = new StackLayout
 			{
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				Orientation = StackOrientation.Vertical,
@@ -413,7 +413,7 @@ namespace TalbeNo
 				Margin = new Thickness(16, 0, 16, 0)
 			};
 
-			var _Forms9PatchImage = new CircleImage
+			var _Circle = new CircleImage
 			{
 				HorizontalOptions = LayoutOptions.Center,
 				VerticalOptions = LayoutOptions.Center,
@@ -424,8 +424,8 @@ namespace TalbeNo
 			};
 			// The circle fill comes from each row's BackgroundColor, so every row can tint its own
 			// ring.
-			_Forms9PatchImage.SetBinding(CircleImage.FillColorProperty, "BackgroundColor");
-			_Grid.Children.Add(_Forms9PatchImage, 0, 0);
+			_Circle.SetBinding(CircleImage.FillColorProperty, "BackgroundColor");
+			_Grid.Children.Add(_Circle, 0, 0);
 
 			//THUMBNAIL
 			var _Thumbnail = new CachedImage
@@ -497,7 +497,7 @@ namespace TalbeNo
 			_InnerGrid.Children.Add(_LeftSide, 2, 0);
 
 			//THUMBS UP OR NOT
-			var _ThumbsGrid = new StackLayout
+			var _ThumbsStack = new StackLayout
 			{
 				HorizontalOptions = LayoutOptions.Center,
 				VerticalOptions = LayoutOptions.Center,
@@ -507,10 +507,10 @@ namespace TalbeNo
 				Orientation = StackOrientation.Vertical
 			};
 			// The like toggle is hidden on rows whose ThumbIsVisible is false.
-			_ThumbsGrid.SetBinding(StackLayout.IsVisibleProperty, "ThumbIsVisible");
+			_ThumbsStack.SetBinding(StackLayout.IsVisibleProperty, "ThumbIsVisible");
 
             // ClassId carries the row id so the shared tap handler can tell which row was tapped.
-            _ThumbsGrid.SetBinding(StackLayout.ClassIdProperty, "RowId");
+            _ThumbsStack.SetBinding(StackLayout.ClassIdProperty, "RowId");
 
 			var _ThumbIcon = new CircleImage
 			{
@@ -523,7 +523,7 @@ namespace TalbeNo
 			// The icon source is bound, so a like change appears once the row's LikedOrNot value
 			// changes.
 			_ThumbIcon.SetBinding(Xamarin.Forms.Image.SourceProperty, "LikedOrNot");
-			_ThumbsGrid.Children.Add(_ThumbIcon);
+			_ThumbsStack.Children.Add(_ThumbIcon);
 
 			var tapGestureRecognizer = new TapGestureRecognizer();
 			tapGestureRecognizer.Tapped += (s, e) =>
@@ -536,12 +536,12 @@ namespace TalbeNo
 				// ClassId holds the bound RowId as text, so it is converted back to an int here.
 				Helper.LikeMeOrNot(Convert.ToInt32(id));
 			};
-			_ThumbsGrid.GestureRecognizers.Add(tapGestureRecognizer);
+			_ThumbsStack.GestureRecognizers.Add(tapGestureRecognizer);
 
-			_InnerGrid.Children.Add(_ThumbsGrid, 3, 0);
-			_MainGrid.Children.Add(_InnerGrid);
+			_InnerGrid.Children.Add(_ThumbsStack, 3, 0);
+			_MainStack.Children.Add(_InnerGrid);
 
-			return new ViewCell { View = _MainGrid };
+			return new ViewCell { View = _MainStack };
 		});
 
         private bool _isClicked;
@@ -612,7 +612,7 @@ namespace TalbeNo
 		private static ListView _ListView;
 		private static DataTemplate _HeaderTemplate = new DataTemplate(() =>
 		{
-            var _MainGrid = new StackLayout
+            var _MainStack = new StackLayout
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Orientation = StackOrientation.Vertical,
@@ -644,7 +644,7 @@ namespace TalbeNo
 			};
 
 			//THUMBNAIL
-			var _Forms9PatchImage = new CircleImage
+			var _Circle = new CircleImage
 			{
 				HorizontalOptions = LayoutOptions.Center,
 				VerticalOptions = LayoutOptions.Center,
@@ -653,10 +653,10 @@ namespace TalbeNo
 				HeightRequest = 32,
 				FillColor = Color.FromHex("#ffde15")
 			};
-			_InnerGrid.Children.Add(_Forms9PatchImage, 0, 0);
+			_InnerGrid.Children.Add(_Circle, 0, 0);
 
-			//DAY HEADER
-			var _DayHeader = new Label
+			//HALL NUMBER
+			var _HallNumber = new Label
 			{
 				HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center,
@@ -667,12 +667,12 @@ namespace TalbeNo
 				FontAttributes = FontAttributes.Bold,
 				LineBreakMode = LineBreakMode.NoWrap,
 			};
-			_DayHeader.SetBinding(Label.TextProperty, "ShortRowName");
-			// The short day name shares cell 0,0 with the yellow circle and is centred over it.
-			// The long name fills the star column beside it.
-			_InnerGrid.Children.Add(_DayHeader, 0, 0);
+			_HallNumber.SetBinding(Label.TextProperty, "ShortRowName");
+			// The hall number shares cell 0,0 with the yellow circle and is centred over it.
+			// The track name fills the star column beside it.
+			_InnerGrid.Children.Add(_HallNumber, 0, 0);
 
-            var _FooterHeader = new Label
+            var _TrackName = new Label
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
@@ -683,13 +683,13 @@ namespace TalbeNo
 				FontAttributes = FontAttributes.Bold,
 				LineBreakMode = LineBreakMode.NoWrap,
             };
-            _FooterHeader.SetBinding(Label.TextProperty, "LongRowName");
-            _InnerGrid.Children.Add(_FooterHeader, 1, 0);
+            _TrackName.SetBinding(Label.TextProperty, "LongRowName");
+            _InnerGrid.Children.Add(_TrackName, 1, 0);
             
-			_MainGrid.Children.Add(_InnerGrid);
+			_MainStack.Children.Add(_InnerGrid);
 			
 			// The header height is 60 on iOS and Android and 0 on Windows Phone.
-			return new ViewCell { View = _MainGrid, Height = Device.OnPlatform(60, 60, 0) };
+			return new ViewCell { View = _MainStack, Height = Device.OnPlatform(60, 60, 0) };
 		});
 		#endregion
 		#endregion
