@@ -93,7 +93,7 @@ namespace TalbeNo
             {
                 var item = e.Item as SpeakersPageList;
 
-                var stack = new StackLayout()
+                var mainStack = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Margin = new Thickness(0,0,0,0),
@@ -103,7 +103,7 @@ namespace TalbeNo
                     BackgroundColor = Color.FromHex("#EFEFF4")
                 };
 
-                var stack2 = new StackLayout()
+                var innerStack = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Margin = new Thickness(0, 0, 0, 0),
@@ -113,7 +113,7 @@ namespace TalbeNo
                     BackgroundColor = Color.White
                 };
 
-                stack.Children.Add(stack2);
+                mainStack.Children.Add(innerStack);
 
                 var scroll = new ScrollView()
                 {
@@ -122,11 +122,11 @@ namespace TalbeNo
                     Margin = new Thickness(0,0,0,0),
                     Padding = new Thickness(0, 0, 0, 0),
                     Orientation = ScrollOrientation.Vertical,
-                    Content = stack
+                    Content = mainStack
                 };
 
 
-                var stack3 = new StackLayout()
+                var photoBackground = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Margin = new Thickness(0, 0, 0, 16),
@@ -138,7 +138,7 @@ namespace TalbeNo
 
                 // The photo height follows the screen width. For example, a width of 400 gives a
                 // 320-high banner, cropped by AspectFill.
-                stack3.Children.Add(new CachedImage
+                photoBackground.Children.Add(new CachedImage
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     HeightRequest = App.ScreenWidth * 0.8,
@@ -158,9 +158,9 @@ namespace TalbeNo
 
                 });
 
-                stack2.Children.Add(stack3);
+                innerStack.Children.Add(photoBackground);
 
-                stack2.Children.Add(new Label()
+                innerStack.Children.Add(new Label()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Margin = new Thickness(16, 0, 16, 0),
@@ -172,7 +172,7 @@ namespace TalbeNo
 
                 });
 
-                stack2.Children.Add(new Label()
+                innerStack.Children.Add(new Label()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Margin = new Thickness(16, 0, 16, 0),
@@ -182,7 +182,7 @@ namespace TalbeNo
                     Text = item.Role
                 });
 
-                stack2.Children.Add(new Label()
+                innerStack.Children.Add(new Label()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Margin = new Thickness(16, 14, 16, 0),
@@ -196,7 +196,7 @@ namespace TalbeNo
 
                 // Two grey lines with a 16 bottom margin between them. The grey page background
                 // shows through that gap and separates the bio block from the talk block.
-                stack.Children.Add(new BoxView()
+                mainStack.Children.Add(new BoxView()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Margin = new Thickness(0,0,0,16),
@@ -204,7 +204,7 @@ namespace TalbeNo
                     HeightRequest = 1
                 });
 
-                stack.Children.Add(new BoxView()
+                mainStack.Children.Add(new BoxView()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Margin = new Thickness(0, 0, 0, 0),
@@ -257,9 +257,9 @@ namespace TalbeNo
 
                 });
 
-                stack.Children.Add(description);
+                mainStack.Children.Add(description);
 
-                stack.Children.Add(new BoxView()
+                mainStack.Children.Add(new BoxView()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Margin = new Thickness(0, 0, 0, 0),
@@ -434,7 +434,7 @@ namespace TalbeNo
         /// </summary>
         static DataTemplate _ItemTemplate = new DataTemplate(() =>
         {
-            var stack = new StackLayout()
+            var cellLayout = new StackLayout()
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Orientation = StackOrientation.Vertical,
@@ -500,7 +500,7 @@ namespace TalbeNo
             grid.Children.Add(photo, 0, 0);
 
 
-            var stack2 = new StackLayout()
+            var textLayout = new StackLayout()
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.Center,
@@ -520,7 +520,7 @@ namespace TalbeNo
                 LineBreakMode = LineBreakMode.WordWrap
             };
             nameLabel.SetBinding(Label.TextProperty, "Name");
-            stack2.Children.Add(nameLabel);
+            textLayout.Children.Add(nameLabel);
 
             var roleLabel = new Label()
             {
@@ -531,11 +531,11 @@ namespace TalbeNo
                 LineBreakMode = LineBreakMode.WordWrap
             };
             roleLabel.SetBinding(Label.TextProperty, "Role");
-            stack2.Children.Add(roleLabel);
+            textLayout.Children.Add(roleLabel);
 
-            grid.Children.Add(stack2, 1, 0);
+            grid.Children.Add(textLayout, 1, 0);
 
-            stack.Children.Add(grid);
+            cellLayout.Children.Add(grid);
 
             var separator = new BoxView
             {
@@ -546,11 +546,11 @@ namespace TalbeNo
             // The separator height comes from each item's SeparatorHeight. This lets a row use its
             // own line thickness, including none.
             separator.SetBinding(BoxView.HeightRequestProperty, "SeparatorHeight");
-            stack.Children.Add(separator);
+            cellLayout.Children.Add(separator);
 
             return new ViewCell()
             {
-                View = stack
+                View = cellLayout
             };
         });      
 
