@@ -387,11 +387,11 @@ namespace TalbeNo
 
 				// The offline snapshot stores the new event data together with the current liked
 				// rows, so a later offline start restores both.
-				var OfflineObject = new OfflineObject();
-				OfflineObject.TimeStamp = DateTime.Now;
-				OfflineObject.SelroNexObject = Variables._SelroNexObject;
-				OfflineObject.LikedProgramRows = Variables._LikedProgramRows;
-				await FileHelper.SaveDataObject(JsonConvert.SerializeObject(OfflineObject));
+				var offlineObject = new OfflineObject();
+				offlineObject.TimeStamp = DateTime.Now;
+				offlineObject.SelroNexObject = Variables._SelroNexObject;
+				offlineObject.LikedProgramRows = Variables._LikedProgramRows;
+				await FileHelper.SaveDataObject(JsonConvert.SerializeObject(offlineObject));
 
 				// Runs after the save, so the list source is rebuilt from the data that was just
 				// persisted.

@@ -289,15 +289,15 @@ namespace TalbeNo
                         // Liked rows are rebuilt as a new list so later changes do not alter the
                         // deserialized object's list.
                         Variables._LikedProgramRows = new List<LikedProgramRows>();
-                        foreach (var _LikedProgramRows in os.LikedProgramRows)
+                        foreach (var likedProgramRow in os.LikedProgramRows)
                         {
-                            Variables._LikedProgramRows.Add(_LikedProgramRows);
+                            Variables._LikedProgramRows.Add(likedProgramRow);
                         }
                         // Age of the cache in days from its saved timestamp; a cache saved 1.5
                         // days ago is shown, one saved 2 days ago or more is ignored and the feed
                         // is downloaded again.
-                        double TS = (DateTime.Now - os.TimeStamp).TotalDays;
-                        if (os.SelroNexObject.Feed != null && TS < 2)
+                        double ageInDays = (DateTime.Now - os.TimeStamp).TotalDays;
+                        if (os.SelroNexObject.Feed != null && ageInDays < 2)
                         {
                             Variables._SelroNexObject = os.SelroNexObject;
                             Helper.TransformToObservableCollections();
