@@ -143,7 +143,7 @@ namespace TalbeNo
                         Twitter = GetSpeakerTwitter(item.SpeakerId),
                         NameAndRole = GetSpeakerNameAndRole(item.SpeakerId),
                         TimeAndPlace = GetTimeAndPlace(item.StartsAt, "DEVOPS TRACK"),
-                        BackgroundColor = GetCircleBackgrounColor(item.ColorId),
+                        BackgroundColor = GetCircleBackgroundColor(item.ColorId),
                         LikedOrNot = CheckIfLikedOrNot(item.Id),
                         RowId = item.Id.ToString(),
                         ThumbIsVisible = GetThumbVisibility(item.SpeakerId)
@@ -166,7 +166,7 @@ namespace TalbeNo
                         Twitter = GetSpeakerTwitter(item.SpeakerId),
                         NameAndRole = GetSpeakerNameAndRole(item.SpeakerId),
                         TimeAndPlace = GetTimeAndPlace(item.StartsAt, "DATA TRACK"),
-                        BackgroundColor = GetCircleBackgrounColor(item.ColorId),
+                        BackgroundColor = GetCircleBackgroundColor(item.ColorId),
                         LikedOrNot = CheckIfLikedOrNot(item.Id),
                         RowId = item.Id.ToString(),
                         ThumbIsVisible = GetThumbVisibility(item.SpeakerId)
@@ -189,7 +189,7 @@ namespace TalbeNo
                         Twitter = GetSpeakerTwitter(item.SpeakerId),
                         NameAndRole = GetSpeakerNameAndRole(item.SpeakerId),
                         TimeAndPlace = GetTimeAndPlace(item.StartsAt, "ARCHITECTURES TRACK"),
-                        BackgroundColor = GetCircleBackgrounColor(item.ColorId),
+                        BackgroundColor = GetCircleBackgroundColor(item.ColorId),
                         LikedOrNot = CheckIfLikedOrNot(item.Id),
                         RowId = item.Id.ToString(),
                         ThumbIsVisible = GetThumbVisibility(item.SpeakerId)
@@ -351,9 +351,9 @@ namespace TalbeNo
         /// <summary>
         /// Any icon other than "thumbup1.png" is treated as liked and leads to removal.
         /// </summary>
-        public static string ChangeLikeStatus(string star, int id, ProgramRow row)
+        public static string ChangeLikeStatus(string likedOrNot, int id, ProgramRow row)
         {
-            if (star == "thumbup1.png")
+            if (likedOrNot == "thumbup1.png")
             {
                 Variables._LikedProgramRows.Add(new LikedProgramRows
                 {
@@ -403,7 +403,7 @@ namespace TalbeNo
         /// <summary>
         /// Unknown color ids fall back to white, the same as 0.
         /// </summary>
-        public static Color GetCircleBackgrounColor(int colorId)
+        public static Color GetCircleBackgroundColor(int colorId)
         {
             switch (colorId)
             {
